@@ -123,8 +123,7 @@ namespace RennoRix
                 return "";
             }
 
-            string l_lpePackagePath = m_saveDir + "\\" + l_micDir + "\\" + UserFilesController.GetLpePackageName();
-            return l_lpePackagePath;
+            return m_saveDir + "\\" + l_micDir + "\\" + UserFilesController.GetLpePackageName();
         }
 
         public void GetUserModelsPaths(string _keyPhraseName, ref string _keyPhraseModelsDir, ref string _kpdModelPath, ref string _svModelPath)
