@@ -180,7 +180,7 @@ namespace RennoRix
 
         public int GetKeyPhrasesFiles(ref string[] _keyPhrasesNames, ref string[,] _keyPhrasesFiles)
         {
-            int l_fileCount = 0;
+            int l_fileCtr = 0;
             int l_usrCtr = 0;
             int l_usrCount = 0;
 
@@ -216,9 +216,9 @@ namespace RennoRix
                             throw new Exception("Unexpected key phrases files count!");
                         }
 
-                        for (l_fileCount = 0; l_fileCount < l_files.Length; l_fileCount++)
+                        for (l_fileCtr = 0; l_fileCtr < l_files.Length; l_fileCtr++)
                         {
-                            _keyPhrasesFiles[l_usrCtr,l_fileCount] = l_files[l_fileCount];
+                            _keyPhrasesFiles[l_usrCtr,l_fileCtr] = l_files[l_fileCtr];
                         }
 
                         // The names returned are the hashed folder names, not the key phrase names
